@@ -1,0 +1,19 @@
+using System;
+
+public interface IStateResolver
+{
+    event Action<IStateResolver> OnResolveStarted;
+    event Action<IStateResolver> OnResolved;
+
+    /// <summary>
+    /// Reports whether resolving changed the state.
+    /// </summary>
+    bool StateWasChanged { get; }
+
+    void Resolve();
+}
+
+public interface IRequester<T>
+{
+    event Action<T> OnSendRequest;
+}
