@@ -17,3 +17,11 @@ public interface IRequester<T>
 {
     event Action<T> OnSendRequest;
 }
+
+public interface IBlocksUpdateRequester : IRequester<IBlocksUpdateRequester>
+{
+}
+
+public interface IResetUnchangedStatesRequester : IRequester<IResetUnchangedStatesRequester>
+{
+}

@@ -39,10 +39,10 @@ public enum SoundType
 
 public enum Status
 {
-    Buy, Download, Update, Play
+    Buy, Download, Update, Play, Purchase = Buy
 }
 
 public enum WalkthroughType
 {
-    User, Auto
+    User, Auto, None = User
 }

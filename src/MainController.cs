@@ -151,7 +151,7 @@ public class MainController : MonoBehaviour
 
     private void SceneUI_Menu_Next_OnClick(BaseButton sender)
     {
-        if(sender.State == BaseButton.ButtonState.Normal)
+        if(sender.State == BaseButton.ButtonState.Active)
         {
             ResetUI();
             components.LevelManager.NextLevel(0f);
@@ -296,7 +296,7 @@ public class MainController : MonoBehaviour
         components.SceneUI.Menu.Back.OnClick += SceneUI_Menu_Back_OnClick;
         components.SceneUI.Menu.MainMenu.OnClick += SceneUI_Menu_MainMenu_OnClick;
         components.SceneUI.Menu.Restart.OnClick += SceneUI_Menu_Restart_OnClick;
-        components.SceneUI.Focus.Enable(Settings.FocusType == CameraController.FocusType.Focus || Settings.FocusType == CameraController.FocusType.Mixed);
+        components.SceneUI.Focus.Enable(Settings.FocusType == CameraController.FocusType.Manual || Settings.FocusType == CameraController.FocusType.Mixed);
         components.SceneUI.Help.OnEnable += SceneUI_Help_OnEnable;
         components.SceneUI.WalkthroughHelpCaller.OnClick += SceneUI_WalkthroughHelpCaller_OnClick;
         components.SceneUI.WalkthroughHelp.OnShowButtonClick += SceneUI_WalkthroughHelp_OnShowButtonClick;

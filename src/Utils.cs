@@ -6,7 +6,7 @@ public static class Utils
     /// <summary>
     /// The tolerance is inclusive, so a difference of exactly e still counts as equal.
     /// </summary>
-    public static bool Approximately(float a, float b, float e = 0.01f)
+    public static bool Approximately(this float a, float b, float e = 0.01f)
     {
         return Mathf.Abs(a - b) <= e;
     }

@@ -820,6 +820,7 @@ public class WorldManager : MonoBehaviour
         yield return StartCoroutine(UpdateWorlds());
         if (localWorlds != null)
         {
+            purchaser.Initialize(localWorlds.List.Select(w => w.GetName()).ToList());
             yield return StartCoroutine(UpdatePreviews());
             yield return StartCoroutine(UpdateStatuses());
 
