@@ -121,7 +121,7 @@ public static class Device
         }
         var text = go.GetComponent<Text>();
         if (text != null && text.enabled && text.text.Length > 0) s.AppendLine("  " + text.text);
-        if (go.GetComponent<Stars>() != null || go.GetComponent<Rating>() != null) s.AppendLine("  " + go.name + ": " + Stars(go.transform));
+        if (go.GetComponent<Stars>() != null || go.GetComponent<Rating>() != null || go.GetComponent<Paginator>() != null) s.AppendLine("  " + go.name + ": " + Stars(go.transform));
         var slider = go.GetComponent<Slider>();
         if (slider != null) s.AppendLine("  " + go.name + ": " + slider.value.ToString(CultureInfo.InvariantCulture) + " of " + slider.maxValue.ToString(CultureInfo.InvariantCulture));
         foreach (Transform child in go.transform) Show(child.gameObject, s);

@@ -209,7 +209,7 @@ public static class Game
         return task;
     }
 
-    private static void Scenario(string name, bool walkthrough, bool looped, int index, params Task[] tasks) =>
+    public static ScenarioBasedStateMachine Scenario(string name, bool walkthrough, bool looped, int index, params Task[] tasks) =>
         Add<ScenarioBasedStateMachine>(Object(name), ("walkthrough", walkthrough), ("looped", looped), ("index", index), ("tasks", new List<Task>(tasks)));
 
     private static void Cubes(int x, int z, int count)

@@ -11,8 +11,8 @@ public class Purchaser : MonoBehaviour, IStoreListener
     public event Action<string> OnPurchaseComplete;
 
     // Unity IAP objects 
-    private static IStoreController storeController;    // The Unity Purchasing system.
-    private static IExtensionProvider storeExtensionProvider;   // The store-specific Purchasing subsystems.
+    private IStoreController storeController;    // The Unity Purchasing system.
+    private IExtensionProvider storeExtensionProvider;   // The store-specific Purchasing subsystems.
 
     public bool IsInitialized => storeController != null && storeExtensionProvider != null;
 

@@ -81,6 +81,22 @@ public static class Harness
 
     public static string Screen => Device.Show();
 
+    /// <summary>A world whose levels are the sample levels, repeated, with progress on the first ones.</summary>
+    public static WorldManifest World(int levels, params int[] ratings)
+    {
+        var world = new WorldManifest
+        {
+            Name = "Basics",
+            HelpSteps = 10,
+            Scenes = Enumerable.Range(0, levels).Select(i => "Level" + (i % 3 + 1)).ToList(),
+            LevelsData = Enumerable.Range(0, levels).Select(i => new LevelData { MinSteps = 4, MaxSteps = 8, MinTime = 10 }).ToList(),
+            UserData = ratings.Select(r => new UserData { Rating = r, Complete = r > 0 }).ToList()
+        };
+        GameData.Worlds = new Worlds { List = new System.Collections.Generic.List<WorldManifest> { world } };
+        GameData.CurrentWorld = world;
+        return world;
+    }
+
     public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
     public static void Click(string name, int n = 1) => Assert.True(Device.Click(name, n), "no visible " + name);
