@@ -61,7 +61,7 @@ public static class Device
 
     public static void Drag(float dx)
     {
-        var start = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+        var start = new Vector3(200f, 200f, 0f);
         Input.Press(start);
         Engine.Step();
         for (int i = 1; i <= 8; i++)
@@ -90,6 +90,9 @@ public static class Device
     {
         var s = new StringBuilder();
         foreach (var root in Objects().Where(go => go.transform.parent == null)) Show(root, s);
+        foreach (var rig in UnityEngine.Object.FindObjectsOfType<CameraController>())
+            s.AppendLine("  Camera at " + Grid(rig.transform.position) + " turned " + Mathf.RoundToInt(rig.transform.rotation.eulerAngles.y)
+                + " zoom " + rig.GetComponentInChildren<Camera>().orthographicSize.ToString("0.##", CultureInfo.InvariantCulture));
         foreach (var block in UnityEngine.Object.FindObjectsOfType<Block>())
             s.AppendLine("  " + block.GetType().Name + " " + block.name + " at " + Grid(block.transform.position) + (block.IsConnected ? " joined" : ""));
         var tiles = UnityEngine.Object.FindObjectsOfType<MovesPool>().SelectMany(p => p.GetComponentsInChildren<Renderer>()).Where(r => r.enabled).ToList();

@@ -67,6 +67,7 @@ public class PlayerStateMachine : StateMachine {
         var selector = MainComponentsCache.Instance.Selector;
 
         selector.Locked = true;
+        MainComponentsCache.Instance.MovesPool.Hide();
         selector.OnQuadClick -= Selector_OnQuadClick;
         selector.OnQuadClick += Selector_OnQuadClick;
 

@@ -1,0 +1,211 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Jobs J9 to J15: the game scene and the sample levels, driven by the device's taps and holds.</summary>
+public class PlayTests
+{
+    private readonly string data = Harness.Fresh();
+
+    private static string Screen => Harness.Screen;
+
+    private static WorldManifest Play(int level, int open = 3)
+    {
+        var world = Harness.World(3, new int[open]);
+        GameData.SelectedLevel = level;
+        Harness.Load(2, 2f);
+        return world;
+    }
+
+    private static string Roll(int x, int z, float seconds = 1f) => Harness.Output(() =>
+    {
+        Device.Tap(new Vector3(x, -.5f, z));
+        Engine.Run(seconds);
+    });
+
+    private static void Hold(int x, int z, float seconds)
+    {
+        Device.Hold(new Vector3(x, .5f, z), seconds);
+        Engine.Run(.5f);
+    }
+
+    [Fact]
+    public void J9_RollingToTheExitCompletesTheLevelSavesUnlocksAndSendsTheScore()
+    {
+        var world = Play(0, 1);
+        Assert.Contains("highlighted: (0,-0.5,1) (0,-0.5,-1) (1,-0.5,0)", Screen);
+        Assert.Contains("Sound: Step", Roll(1, 0));
+        Assert.Contains("1/4/8", Screen);
+        Assert.Contains("Player Player at (1,0,0)", Screen);
+        Roll(2, 0);
+        Roll(3, 0);
+        Roll(4, 0, 3f);
+        Assert.Contains("LEVEL COMPLETE", Screen);
+        Assert.Contains("Rating: ***", Screen);
+        Assert.Contains("100.0", Screen);
+        Assert.Contains("[Next] (Active)", Screen);
+        Assert.Equal(2, world.UserData.Count);
+        Assert.True(Worlds.Load().List[0].UserData[0].Complete);
+        Assert.Contains("world=Basics&level=0&steps=4", File.ReadAllText(Harness.StatsLog));
+    }
+
+    [Fact]
+    public void J9_TheScriptedBlockTakesItsTurnAndTheStepLimitFailsTheLevel()
+    {
+        Play(2);
+        Roll(0, 1);
+        Assert.Contains("Block Mover at (5,0,-1)", Screen);
+        Roll(0, 0);
+        Assert.Contains("Block Mover at (6,0,-1)", Screen);
+
+        Play(0);
+        for (int i = 0; i < 4; i++)
+        {
+            Roll(1, 0);
+            Roll(0, 0);
+        }
+        Assert.Contains("LEVEL FAILED :(", Screen);
+        Assert.Contains("[Next] (Disabled)", Screen);
+        Assert.DoesNotContain("highlighted", Screen);
+    }
+
+    [Fact]
+    public void J10_LauncherSlidesTeleportMovesImpassableTakesNoLandingAndCubesAreCounted()
+    {
+        Play(2);
+        Roll(1, 0, 2f);
+        Assert.Contains("Player Player at (3,0,0)", Screen);
+        Assert.DoesNotContain("(3,-0.5,-1)", Screen);
+        Roll(4, 0, 6f);
+        Assert.Contains("Player Player at (4,0,2)", Screen);
+        Roll(5, 2);
+        Assert.Contains("Player Player at (5,0,2)", Screen);
+
+        Play(1);
+        Assert.Contains("Cubes x1 at (1,0,0)", Screen);
+        Assert.Contains("Sound: PickUp", Roll(1, 0));
+        Assert.DoesNotContain("Cubes x1", Screen);
+        Assert.Equal(1, Harness.Find<CubesCounter>().Count);
+    }
+
+    [Fact]
+    public void J11_HoldingJoinsForACubeHoldingAgainSplitsAndAnEarlyReleaseAborts()
+    {
+        Play(1);
+        Assert.Contains(Help.BLOCK_CONNECTING, Screen);
+        Assert.DoesNotContain("[Hint]", Screen);
+        Roll(1, 0);
+        Hold(1, 1, 1f);
+        Assert.Contains("Block Block at (1,0,1)\n", Screen.Replace("\r", ""));
+        Hold(1, 1, 2f);
+        Assert.Contains("Block Block at (1,0,1) joined", Screen);
+        Assert.Equal(0, Harness.Find<CubesCounter>().Count);
+        Assert.DoesNotContain(Help.BLOCK_CONNECTING, Screen);
+        Assert.True(Settings.BlockConnectingHelpIsShown);
+
+        Roll(2, 0);
+        Assert.Contains("Block Block at (2,0,1) joined", Screen);
+        Hold(2, 1, 1f);
+        Assert.Contains("Block Block at (2,0,1) joined", Screen);
+        Hold(2, 1, 2f);
+        Assert.Contains("Block Block at (2,0,1)\n", Screen.Replace("\r", ""));
+        Hold(2, 1, 2f);
+        Assert.DoesNotContain("joined", Screen);
+    }
+
+    [Fact]
+    public void J12_MenuShowsTheTimeRestartsReturnsAndOpensTheNextLevel()
+    {
+        Play(0);
+        Roll(1, 0);
+        Harness.Click("MenuButton");
+        Assert.Contains("MENU", Screen);
+        Assert.Contains("00:0", Screen);
+        Harness.Click("Back");
+        Assert.DoesNotContain("MENU", Screen);
+
+        Harness.Click("MenuButton");
+        Harness.Click("Restart");
+        Engine.Run(1f);
+        Assert.Contains("Player Player at (0,0,0)", Screen);
+        Assert.Contains("0/4/8", Screen);
+
+        foreach (var x in new[] { 1, 2, 3, 4 }) Roll(x, 0, 1.5f);
+        Engine.Run(2f);
+        Harness.Click("Next");
+        Engine.Run(1f);
+        Assert.Equal(1, Harness.Find<LevelManager>().CurrentLevel);
+        Assert.Contains("Block Block at (1,0,1)", Screen);
+
+        Harness.Click("MenuButton");
+        Harness.Click("MainMenu");
+        Engine.Run(1f);
+        Assert.NotNull(Harness.Find<WorldManager>());
+    }
+
+    [Fact]
+    public void J13_TheWalkthroughPlaysTheChosenStepsWithinTheBudgetThenHandsBackThePlayer()
+    {
+        var world = Play(0);
+        Harness.Click("Hint");
+        Assert.Contains("Steps: 1 of 4", Screen);
+        Device.Slider("Steps", 2f);
+        Assert.Contains("2/8", Screen);
+        Harness.Click("Show");
+        Engine.Run(2.5f);
+        Assert.Contains("Player Player at (2,0,0)", Screen);
+        Assert.DoesNotContain("highlighted", Screen);
+        Engine.Run(3f);
+        Assert.Contains("Player Player at (0,0,0)", Screen);
+        Assert.Contains("highlighted", Screen);
+        Assert.Equal(2, world.UserData[0].HelpStepsShown);
+
+        world.UserData[1].HelpStepsShown = 9;
+        Harness.Click("Hint");
+        Device.Slider("Steps", 3f);
+        Assert.Contains("Steps: 1 of 4", Screen);
+        Assert.Contains("1/0", Screen);
+    }
+
+    [Fact]
+    public void J14_CameraZoomsWithinBoundsFollowsTheFocusSettingTurnsAndKeepsTheZoom()
+    {
+        Play(0);
+        Device.Scroll(10f);
+        Assert.Contains("zoom 2", Screen);
+        Device.Scroll(-10f);
+        Assert.Contains("zoom 6", Screen);
+        foreach (var (x, z) in new[] { (1, 0), (2, 0), (3, 0), (3, 1) }) Roll(x, z);
+        Assert.Contains("Camera at (3,0,1)", Screen);
+        Device.Drag(400f);
+        Engine.Run(1f);
+        Assert.Contains("turned 0 ", Screen);
+        Engine.Pause(true);
+        Assert.Equal(6f, Settings.OrthographicSize);
+
+        Settings.FocusType = CameraController.FocusType.Manual;
+        Play(0);
+        Assert.Contains("zoom 6", Screen);
+        foreach (var (x, z) in new[] { (1, 0), (2, 0), (3, 0), (3, 1) }) Roll(x, z);
+        Assert.Contains("Camera at (0,0,0)", Screen);
+        Harness.Click("Focus");
+        Engine.Run(1f);
+        Assert.Contains("Camera at (3,0,1)", Screen);
+
+        Settings.FocusType = CameraController.FocusType.Auto;
+        Play(0);
+        Assert.DoesNotContain("[Focus]", Screen);
+    }
+
+    [Fact]
+    public void J15_DebugPlayRunsTheLevelInItsOwnSceneWithAMockWorldAndSavesNothing()
+    {
+        Harness.Load("Debug", 2f);
+        foreach (var x in new[] { 1, 2, 3, 4 }) Roll(x, 0);
+        Engine.Run(2f);
+        Assert.Contains("LEVEL COMPLETE", Screen);
+        Assert.Contains("1/1", Screen);
+        Assert.False(File.Exists(Path.Combine(data, "data.dat")));
+    }
+}
