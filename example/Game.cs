@@ -86,7 +86,7 @@ public static class Game
 
     #region Game scene
 
-    private static void Scene(bool debug)
+    public static void Scene(bool debug)
     {
         var selector = Add<Selector>(Object("Selector"));
         var pool = Object("MovesPool");

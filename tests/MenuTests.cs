@@ -65,6 +65,13 @@ public class MenuTests
         Assert.True(File.Exists(Path.Combine(data, "basics.manifest")));
         Assert.Equal(Status.Play, Worlds.Load().List[0].Status);
 
+        File.WriteAllText(Path.Combine(data, "basics.manifest"), "CRC: 1");
+        Harness.Load(0, 2f);
+        Harness.Click("Update");
+        Engine.Run(.5f);
+        Assert.Contains("[Play]", Screen);
+        Assert.Contains("CRC: 3141592653", File.ReadAllText(Path.Combine(data, "basics.manifest")));
+
         Harness.Fresh();
         Harness.Load(0, 2f);
         Harness.StopServer();

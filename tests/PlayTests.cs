@@ -209,3 +209,94 @@ public class PlayTests
         Assert.False(File.Exists(Path.Combine(data, "data.dat")));
     }
 }
+
+/// <summary>Rules that the playing jobs rest on and no job test reaches: teleport filters, a slide's wall, a split's cut.</summary>
+public class PlayRulesTests
+{
+    public PlayRulesTests() => Harness.Fresh();
+
+    [Fact]
+    public void TeleportsFilterByTypeAndRoleAndAJoinedBlockGoesByItsMastersType()
+    {
+        TeleportQuad byType = null, mastersOnly = null;
+        Block player = null, block = null;
+        Harness.Scene(() =>
+        {
+            Game.Scene(true);
+            var map = Game.Map(0, 0, 3, 0, 0, (2, 0), (3, 0));
+            byType = Game.Teleport(map, 2, 0);
+            mastersOnly = Game.Teleport(map, 3, 0);
+            Build.Set(mastersOnly, "filterByRole", TeleportQuad.ObjectType.Masters);
+            player = Game.Place(true, "Player", 0, 0);
+            block = Game.Place(false, "Block", 1, 0);
+            Build.Set(byType, "allowedTypes", new System.Collections.Generic.List<Block> { block });
+        });
+        Engine.Run(1.5f);
+
+        Assert.True(byType.IsAllowed(block));
+        Assert.False(byType.IsAllowed(player));
+        Assert.True(mastersOnly.IsAllowed(player));
+        Assert.False(mastersOnly.IsAllowed(block));
+        block.Connected = player;
+        Assert.False(byType.IsAllowed(block));
+    }
+
+    [Fact]
+    public void ASlideStopsInFrontOfAWallFacingIt()
+    {
+        SlippyQuad launcher = null;
+        Block player = null;
+        Harness.Scene(() =>
+        {
+            Game.Scene(true);
+            var map = Game.Map(0, 0, 5, 0, 0, (1, 0));
+            Game.Floor<ExitQuad>("Exit", map, 0, 1);
+            launcher = Game.Floor<SlippyQuad>("Launcher", map, 1, 0);
+            new GameObject("Arrow").transform.SetParent(launcher.transform);
+            Build.Set(launcher, "isLauncher", true);
+            Build.Set(launcher, "steps", 3);
+            player = Game.Place(true, "Player", 1, 0);
+        });
+        Engine.Run(1.5f);
+        Assert.Equal(new Vector3(3f, 0f, 0f), player.Components.Navigator.GetOffsetAlongSlippyQuad(launcher));
+
+        Harness.Scene(() =>
+        {
+            Game.Scene(true);
+            var map = Game.Map(0, 0, 5, 0, 0, (1, 0));
+            launcher = Game.Floor<SlippyQuad>("Launcher", map, 1, 0);
+            new GameObject("Arrow").transform.SetParent(launcher.transform);
+            Build.Set(launcher, "isLauncher", true);
+            Build.Set(launcher, "steps", 3);
+            Game.Tile<OrdinaryQuad>("Wall", map.transform, new Vector3(3.5f, 0f, 0f), Quaternion.Euler(0f, 90f, 0f));
+            player = Game.Place(true, "Player", 1, 0);
+        });
+        Engine.Run(1.5f);
+        Assert.Equal(new Vector3(2f, 0f, 0f), player.Components.Navigator.GetOffsetAlongSlippyQuad(launcher));
+    }
+
+    [Fact]
+    public void SplittingABlockAlsoSplitsTheBlocksItCutsOff()
+    {
+        Block player = null, near = null, far = null;
+        Harness.Scene(() =>
+        {
+            Game.Scene(true);
+            Game.Map(0, 0, 3, 0, 0);
+            player = Game.Place(true, "Player", 0, 0);
+            near = Game.Place(false, "Near", 1, 0);
+            far = Game.Place(false, "Far", 2, 0);
+        });
+        Engine.Run(1.5f);
+        var shapes = Harness.Find<ShapeManager>();
+        shapes.Connect(player, near, ShapeManager.VisualizationType.None);
+        shapes.Connect(player, far, ShapeManager.VisualizationType.None);
+        Assert.Equal(3, player.Components.Blocks.Count);
+
+        Assert.Equal(new[] { near, far }, shapes.GetDisconnectableBlocks(near).Keys.OrderBy(b => b.name == "Far"));
+        shapes.Disconnect(near, ShapeManager.VisualizationType.None);
+        Assert.False(near.IsConnected);
+        Assert.False(far.IsConnected);
+        Assert.Equal(1, player.Components.Blocks.Count);
+    }
+}
