@@ -297,6 +297,6 @@ public class PlayRulesTests
         shapes.Disconnect(near, ShapeManager.VisualizationType.None);
         Assert.False(near.IsConnected);
         Assert.False(far.IsConnected);
-        Assert.Equal(1, player.Components.Blocks.Count);
+        Assert.Single(player.Components.Blocks);
     }
 }
