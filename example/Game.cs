@@ -86,7 +86,7 @@ public static class Game
 
     #region Game scene
 
-    public static void Scene(bool debug)
+    public static MainController Scene(bool debug)
     {
         var selector = Add<Selector>(Object("Selector"));
         var pool = Object("MovesPool");
@@ -153,9 +153,9 @@ public static class Game
             ("wireDrawer", Add<WireDrawer>(cameraObject, ("camera", camera), ("material", new Material()))),
             ("batcher", Add<Batcher>(Object("Batcher"))),
             ("analytics", Add<Analytics>(Object("Analytics"), ("score", Add<ScoreAnalytics>(Object("ScoreAnalytics"))))));
-        Add<MainController>(Object("MainController"), ("components", components), ("isDebug", debug),
-            ("walkthroughType", WalkthroughType.User), ("levelData", new LevelData { MinSteps = 4, MaxSteps = 8, MinTime = 10 }));
         Add<EventSystem>(Object("EventSystem"));
+        return Add<MainController>(Object("MainController"), ("components", components), ("isDebug", debug),
+            ("walkthroughType", WalkthroughType.User), ("levelData", new LevelData { MinSteps = 4, MaxSteps = 8, MinTime = 10 }));
     }
 
     #endregion

@@ -216,6 +216,25 @@ public class PlayRulesTests
     public PlayRulesTests() => Harness.Fresh();
 
     [Fact]
+    public void ARoundInWhichNothingChangesFailsTheLevel()
+    {
+        Harness.Scene(() =>
+        {
+            Build.Set(Game.Scene(true), "walkthroughType", WalkthroughType.Auto);
+            var map = Game.Map(0, 0, 1, 0, 0, (1, 0));
+            Game.Floor<ExitQuad>("Exit", map, 1, 0);
+            var player = Game.Place(true, "Player", 0, 0);
+            var task = new Task();
+            Build.Set(task, "block", player);
+            Build.Set(task, "target", Task.TargetType.Point);
+            Build.Set(task, "destination", new Vector3(5f, 0f, 5f));
+            Game.Scenario("Walkthrough", true, false, -1, task);
+        });
+        Engine.Run(1.5f);
+        Assert.Contains("LEVEL FAILED :(", Harness.Screen);
+    }
+
+    [Fact]
     public void TeleportsFilterByTypeAndRoleAndAJoinedBlockGoesByItsMastersType()
     {
         TeleportQuad byType = null, mastersOnly = null;
