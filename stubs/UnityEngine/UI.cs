@@ -37,6 +37,7 @@ namespace UnityEngine.UI
             private readonly List<Action<float>> listeners = new List<Action<float>>();
 
             public void AddListener(Action<float> listener) => listeners.Add(listener);
+
             internal void Raise(float value)
             {
                 foreach (var listener in listeners.ToArray()) listener(value);
