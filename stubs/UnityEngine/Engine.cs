@@ -147,7 +147,7 @@ namespace UnityEngine
                 if (child.gameObject.activeSelf) Deactivate(child.gameObject);
             foreach (var mb in go.GetComponents<MonoBehaviour>())
             {
-                foreach (var c in coroutines) if (c.owner == (object)mb) c.done = true;
+                mb.StopAllCoroutines();
                 if (mb.awoken && mb.enabled) Send(mb, "OnDisable");
             }
         }
@@ -168,7 +168,7 @@ namespace UnityEngine
             }
             var go = obj as GameObject ?? ((Component)obj).gameObject;
             bool live = go.Live, active = go.activeInHierarchy;
-            go.transform.Siblings.Remove(go.transform.parent != null ? (object)go.transform : go);
+            go.transform.Siblings.Remove(go.transform.Entry);
             DestroyTree(go, live, active);
         }
 
@@ -178,7 +178,7 @@ namespace UnityEngine
                 DestroyTree(child.gameObject, live, active && child.gameObject.activeSelf);
             foreach (var mb in go.GetComponents<MonoBehaviour>())
             {
-                foreach (var c in coroutines) if (c.owner == (object)mb) c.done = true;
+                mb.StopAllCoroutines();
                 if (!live || !mb.awoken) continue;
                 if (active && mb.enabled) Send(mb, "OnDisable");
                 Send(mb, "OnDestroy");

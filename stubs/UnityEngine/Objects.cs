@@ -254,7 +254,8 @@ namespace UnityEngine
         internal IList Siblings => parentTransform != null ? (IList)parentTransform.children
             : gameObject.scene != null ? (IList)gameObject.scene.roots : new List<GameObject>();
 
-        private object Entry => parentTransform != null ? (object)this : gameObject;
+        /// <summary>What stands for this transform in its siblings list.</summary>
+        internal object Entry => parentTransform != null ? (object)this : gameObject;
 
         public int GetSiblingIndex() => Siblings.IndexOf(Entry);
 
