@@ -200,10 +200,10 @@ public class CameraController : MonoBehaviour
             bool complete;
 
             Vector3 result = shift.Update(out complete);
+            transform.position = result;
 
             if (!complete)
             {
-                transform.position = result;
                 return;
             }
 

@@ -33,6 +33,13 @@ public class LevelManager : MonoBehaviour
     {
         yield return new WaitForSeconds(delay);
 
+        // Debug play has no current world: its scene is loaded again and restarts the level itself.
+        if (GameData.CurrentWorld == null)
+        {
+            SceneManager.LoadScene(SceneManager.GetActiveScene().name);
+            yield break;
+        }
+
         if (level >= GameData.CurrentWorld.Scenes.Count)
         {
             SceneManager.LoadScene(1);

@@ -177,7 +177,7 @@ public class PlayTests
         Device.Scroll(-10f);
         Assert.Contains("zoom 6", Screen);
         foreach (var (x, z) in new[] { (1, 0), (2, 0), (3, 0), (3, 1) }) Roll(x, z);
-        Assert.Contains("Camera at (3,0,1)", Screen);
+        Assert.Equal(0f, Vector3.Distance(Object.FindObjectOfType<Player>().transform.position, Object.FindObjectOfType<CameraController>().transform.position), 4);
         Device.Drag(400f);
         Engine.Run(1f);
         Assert.Contains("turned 0 ", Screen);
@@ -206,6 +206,10 @@ public class PlayTests
         Engine.Run(2f);
         Assert.Contains("LEVEL COMPLETE", Screen);
         Assert.Contains("1/1", Screen);
+        Harness.Click("Restart");
+        Engine.Run(2f);
+        Assert.Contains("Player Player at (0,0,0)", Screen);
+        Assert.Contains("0/4/8", Screen);
         Assert.False(File.Exists(Path.Combine(data, "data.dat")));
     }
 }

@@ -10,6 +10,11 @@ namespace UnityEngine.SceneManagement
         Single, Additive
     }
 
+    public struct Scene
+    {
+        public string name { get; internal set; }
+    }
+
     public static class SceneManager
     {
         private static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
@@ -25,6 +30,9 @@ namespace UnityEngine.SceneManagement
             while (buildIndices.Count <= buildIndex) buildIndices.Add(null);
             buildIndices[buildIndex] = name;
         }
+
+        /// <summary>The first scene that is loaded; additive loads don't change it.</summary>
+        public static Scene GetActiveScene() => new Scene { name = Engine.scenes.FirstOrDefault()?.name };
 
         public static void LoadScene(int buildIndex) => LoadScene(buildIndices[buildIndex]);
 
