@@ -177,7 +177,7 @@ public class PlayTests
         Device.Scroll(-10f);
         Assert.Contains("zoom 6", Screen);
         foreach (var (x, z) in new[] { (1, 0), (2, 0), (3, 0), (3, 1) }) Roll(x, z);
-        Assert.Equal(0f, Vector3.Distance(Object.FindObjectOfType<Player>().transform.position, Object.FindObjectOfType<CameraController>().transform.position), 4);
+        Assert.Equal(0f, Vector3.Distance(Harness.Find<Player>().transform.position, Harness.Find<CameraController>().transform.position), 4);
         Device.Drag(400f);
         Engine.Run(1f);
         Assert.Contains("turned 0 ", Screen);
