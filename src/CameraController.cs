@@ -291,8 +291,9 @@ public class CameraController : MonoBehaviour
                     }
             }
 
-        // Pointer over UI skips zoom and tilt so taps on buttons do not move the camera.
-        if (EventSystem.current.IsPointerOverGameObject())
+        // Pointer over UI skips zoom and tilt so taps on buttons do not move the camera; a drag
+        // under way goes on, so that its release is seen.
+        if (EventSystem.current.IsPointerOverGameObject() && !down)
             return;
 
         if (Input.touchCount > 0)

@@ -73,8 +73,7 @@ public class Loading : MonoBehaviour
     }
 
     /// <summary>
-    /// Calling this twice without Hide starts a second coroutine, and the frames then advance twice
-    /// as fast.
+    /// Calling this again without Hide restarts the spinner.
     /// </summary>
     public void Show(string text)
     {
@@ -83,6 +82,7 @@ public class Loading : MonoBehaviour
 
         Enable(true);
 
+        StopAllCoroutines();
         StartCoroutine(ChangeSprite());
     }
     /// <summary>

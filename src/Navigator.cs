@@ -207,7 +207,7 @@ public class Navigator : BaseBlockComponent
             }
             else
             {
-                if (a1 >= 0f && a1 <= 270 && a2 < 360f)
+                if (a1 >= 0f && a1 < 270 && a2 < 360f)
                 {
                     inside = r > a1 && r < a2;
                 }
@@ -223,7 +223,7 @@ public class Navigator : BaseBlockComponent
             {
                 if (a1 == 0f && a2 == 180f)
                 {
-                    inside = r == 0f || (r < 360f && r > 180f);
+                    inside = r < 360f && r > 180f;
                 }
                 else if (a1 < 360 && a1 >= 180 && a2 <= 180 && a2 >= 0)
                 {

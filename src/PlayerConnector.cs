@@ -188,7 +188,7 @@ public class PlayerConnector : Connector
         shapeManager = MainComponentsCache.Instance.ShapeManager;
     }
 
-    private void OnDisable()
+    private void OnDestroy()
     {
         MainComponentsCache.Instance.Selector.OnStartConnecting -= Selector_OnStartConnecting;
         MainComponentsCache.Instance.Selector.OnEndConnecting -= Selector_OnEndConnecting;

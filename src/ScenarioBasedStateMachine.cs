@@ -75,6 +75,8 @@ public class ScenarioBasedStateMachine : StateMachine {
         // Tasks for a block that is already connected are passed over without being run.
         if (block != null && block.IsConnected) {
 
+            taskIndex = tempIndex;
+
             DoNextState(false);
 
         } else {
@@ -126,6 +128,8 @@ public class ScenarioBasedStateMachine : StateMachine {
                     // Already joined to this block, so the connect step counts as done with no
                     // change.
                     if (targetBlock.Connected == block) {
+
+                        taskIndex = tempIndex;
 
                         DoNextState(false);
 

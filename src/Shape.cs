@@ -30,7 +30,7 @@ public class Shape
     /// </summary>
     public List<Shape> GetSubshapesRecursively(bool includeSelf)
     {
-        var allShapes = new List<Shape>(Subshapes);
+        var allShapes = includeSelf ? new List<Shape>() : new List<Shape>(Subshapes);
 
         if (includeSelf)
         {

@@ -188,7 +188,8 @@ public class ShapeManager : MonoBehaviour
 
     /// <summary>
     /// A known block's whole shape is moved under the master as a subshape. A loose block becomes a
-    /// direct child. The master gets a new top-level shape if it has none.
+    /// direct child, and a block already in the master's shape stays where it is. The master gets a
+    /// new top-level shape if it has none.
     /// </summary>
     private Dictionary<Block, Block> Connect_Internal(Block master, Block block)
     {
@@ -209,6 +210,11 @@ public class ShapeManager : MonoBehaviour
             masterShape = new Shape(master);
 
             shapes.Add(masterShape);
+        }
+
+        if (masterShape.UnitedBlocks.Contains(block))
+        {
+            return new Dictionary<Block, Block>() { { block, master } };
         }
 
         for (int i = 0; i < shapes.Count; i++)
@@ -269,6 +275,12 @@ public class ShapeManager : MonoBehaviour
             {
                 all[key] = null;
             }
+            // A block left on its own also leaves the nested subshape that held it.
+            else if (disconnectedList[key] == null)
+            {
+                fromShape.GetSubshapesRecursively(false).ForEach(s => s.Children.Remove(key));
+                all[key] = null;
+            }
         }
 
         foreach (var block in disconnectedList.Keys)
@@ -282,6 +294,8 @@ public class ShapeManager : MonoBehaviour
                     fromShape.Subshapes.Remove(disconnectedShape);
 
                     var sub = disconnectedShape.GetUnitedBlocksRecursively();
+                    // A later lookup finds these blocks in the split-off shape, not in this one.
+                    fromShape.UnitedBlocks.ExceptWith(sub);
 
                     foreach (var b in sub)
                     {
@@ -370,7 +384,6 @@ public class ShapeManager : MonoBehaviour
     {
         visualizers = new List<ConnectionVisualizer>();
 
-        // If the map is empty, no completion event ever fires.
         foreach (var block in all.Keys)
         {
             var master = all[block];
@@ -381,6 +394,9 @@ public class ShapeManager : MonoBehaviour
             else
                 block.Components.ConnectionVisualizer.StartVisualize(block.Components.Painter[0].Samples, 1.5f);
         }
+
+        // An empty map has no visualizer to report, so it completes at once.
+        if (all.Count == 0) OnDisconnectionComplete?.Invoke(this);
     }
 
     private void Connecting_OnComplete(ConnectionVisualizer sender)
@@ -522,18 +538,16 @@ public class ShapeManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The first block picks the top-level shape for the whole list. All blocks are expected to
-    /// share that shape.
+    /// Each block is taken from the top-level shape that holds it at its turn, which may be one that
+    /// an earlier block of the list split off.
     /// </summary>
     public void Disconnect(List<Block> blocks, VisualizationType visType)
     {
         var dict = new Dictionary<Block, Block>();
 
-        var shape = FindShapeByBlock(blocks[0]);
-
         for (int i = 0; i < blocks.Count; i++)
         {
-            Disconnect_Internal(blocks[i], shape, dict);
+            Disconnect_Internal(blocks[i], FindShapeByBlock(blocks[i]), dict);
         }
 
         MakeFlatHierarchy(dict.Keys);

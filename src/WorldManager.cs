@@ -189,6 +189,10 @@ public class Worlds
             catch (Exception e)
             {
                 Debug.LogError(string.Format("Load local worlds error: {0}", e.Message));
+
+                // Kept aside, so that the list saved next does not take the progress and receipts
+                // it holds.
+                File.Copy(path, path + ".bak", true);
             }
         }
 

@@ -28,6 +28,11 @@ public class MenuTests
         Harness.Load(0, 2f);
         Assert.Contains("Score: 50.00", Screen);
         Assert.Equal(10, Worlds.Load().List[0].HelpSteps);
+
+        File.WriteAllText(Path.Combine(data, "data.dat"), "unreadable progress");
+        Harness.Load(0, 2f);
+        Assert.Contains("[Download]", Screen);
+        Assert.Equal("unreadable progress", File.ReadAllText(Path.Combine(data, "data.dat.bak")));
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -214,7 +215,7 @@ public class PlayTests
     }
 }
 
-/// <summary>Rules that the playing jobs rest on and no job test reaches: teleport filters, a slide's wall, a split's cut.</summary>
+/// <summary>Rules that the playing jobs rest on and no job test reaches: teleport filters, a slide's wall, a scenario's done steps, a split's cut and nested shapes.</summary>
 public class PlayRulesTests
 {
     public PlayRulesTests() => Harness.Fresh();
@@ -299,7 +300,7 @@ public class PlayRulesTests
     }
 
     [Fact]
-    public void SplittingABlockAlsoSplitsTheBlocksItCutsOff()
+    public void SplittingABlockAlsoSplitsTheBlocksItCutsOffAndFreesItFromANestedShape()
     {
         Block player = null, near = null, far = null;
         Harness.Scene(() =>
@@ -309,6 +310,7 @@ public class PlayRulesTests
             player = Game.Place(true, "Player", 0, 0);
             near = Game.Place(false, "Near", 1, 0);
             far = Game.Place(false, "Far", 2, 0);
+            Build.Set(near, "isMaster", true);
         });
         Engine.Run(1.5f);
         var shapes = Harness.Find<ShapeManager>();
@@ -321,5 +323,58 @@ public class PlayRulesTests
         Assert.False(near.IsConnected);
         Assert.False(far.IsConnected);
         Assert.Single(player.Components.Blocks);
+
+        // The near block as the master of a nested shape that holds the far one.
+        void Nest()
+        {
+            shapes.Connect(near, far, ShapeManager.VisualizationType.None);
+            shapes.Connect(player, near, ShapeManager.VisualizationType.None);
+        }
+        Nest();
+        Assert.Equal(2, shapes.FindShapeByBlock(player).GetSubshapesRecursively(true).Count);
+        shapes.Disconnect(new List<Block> { near, far }, ShapeManager.VisualizationType.None);
+        Assert.False(far.IsConnected);
+        Assert.Single(player.Components.Blocks);
+
+        Nest();
+        shapes.Connect(player, far, ShapeManager.VisualizationType.None);
+        Assert.Equal(3, player.Components.Blocks.Count);
+        shapes.Disconnect(far, ShapeManager.VisualizationType.None);
+        Assert.False(far.IsConnected);
+        Assert.Equal(new[] { player, near }, player.Components.Blocks);
+    }
+
+    [Fact]
+    public void AScenarioPassesOverTheStepsThatAreAlreadyDone()
+    {
+        Block player = null, joined = null, loose = null;
+        ScenarioBasedStateMachine scenario = null;
+        Task Connect(Block block, Block target)
+        {
+            var task = new Task();
+            Build.Set(task, "block", block);
+            Build.Set(task, "type", Task.TaskType.Connect);
+            Build.Set(task, "position", target.transform.position);
+            Build.Set(task, "connect", true);
+            return task;
+        }
+        Harness.Scene(() =>
+        {
+            Game.Scene(true);
+            Game.Map(0, 0, 2, 0, 1);
+            player = Game.Place(true, "Player", 0, 0);
+            joined = Game.Place(false, "Joined", 1, 0);
+            loose = Game.Place(false, "Loose", 0, 1);
+            scenario = Game.Scenario("Joiner", false, false, -1, Connect(player, joined), Connect(joined, loose), Connect(player, loose));
+        });
+        Engine.Run(1.5f);
+        Harness.Find<ShapeManager>().Connect(player, joined, ShapeManager.VisualizationType.None);
+
+        for (int i = 0; i < 3; i++)
+        {
+            scenario.NextState();
+            Engine.Run(2f);
+        }
+        Assert.True(loose.IsConnected);
     }
 }
