@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 /// <summary>
@@ -33,9 +32,9 @@ public class EdgesByIndexCache : IndexCache<Edge>
 
     public override void Build(Quad[] quads)
     {
-        for (Int32 i = 0; i < quads.Length; i++)
+        for (int i = 0; i < quads.Length; i++)
         {
-            for (Int32 j = 0; j < quads[i].Edges.Length; j++)
+            for (int j = 0; j < quads[i].Edges.Length; j++)
             {
                 Edge edge = quads[i].Edges[j];
                 // Index is recomputed here from the current Middle, so Build refreshes stale

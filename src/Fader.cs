@@ -99,7 +99,7 @@ public class Fader : BaseBlockComponent
         {
             // With a zero duration t becomes infinity or NaN; a NaN never passes t >= 1 and the
             // fade never completes.
-            Single t = (Time.time - startTime) / duration;
+            float t = (Time.time - startTime) / duration;
 
             SetPower(type == FadeType.Out ? t : 1f - t);
 

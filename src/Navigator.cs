@@ -16,7 +16,7 @@ public class Navigator : BaseBlockComponent
     /// overflows it.
     /// </summary>
     private Vector2[] intCoords = new Vector2[50];
-    private Int32 intCoordLength;
+    private int intCoordLength;
 
     public ExitQuad ExitQuad
     {
@@ -33,11 +33,11 @@ public class Navigator : BaseBlockComponent
     /// Edge indices of every quad not carried by the moving blocks; these are the obstacles a swept
     /// block must not cross.
     /// </summary>
-    private HashSet<Int32> GetStaticEdges(HashSet<Quad> blocksQuads)
+    private HashSet<int> GetStaticEdges(HashSet<Quad> blocksQuads)
     {
-        HashSet<Int32> result = new HashSet<Int32>();
+        HashSet<int> result = new HashSet<int>();
 
-        for (Int32 i = 0; i < cache.Quads.Length; i++)
+        for (int i = 0; i < cache.Quads.Length; i++)
         {
             Quad quad = cache.Quads[i];
             if (blocksQuads.Contains(quad) == false)
@@ -56,11 +56,11 @@ public class Navigator : BaseBlockComponent
     /// Landing targets: static, passable quads at positions no moving block occupies, grouped by
     /// position index.
     /// </summary>
-    private Dictionary<Int32, List<Quad>> GetStaticQuads(HashSet<Quad> blocksQuads)
+    private Dictionary<int, List<Quad>> GetStaticQuads(HashSet<Quad> blocksQuads)
     {
-        Dictionary<Int32, List<Quad>> result = new Dictionary<Int32, List<Quad>>();
+        Dictionary<int, List<Quad>> result = new Dictionary<int, List<Quad>>();
 
-        for (Int32 i = 0; i < cache.Quads.Length; i++)
+        for (int i = 0; i < cache.Quads.Length; i++)
         {
             Quad quad = cache.Quads[i];
 
@@ -85,7 +85,7 @@ public class Navigator : BaseBlockComponent
     {
         List<Vector3> result = new List<Vector3>();
 
-        for (Int32 i = 0; i < cache.Blocks.Length; i++)
+        for (int i = 0; i < cache.Blocks.Length; i++)
         {
             if (Components.Blocks.Contains(cache.Blocks[i]) == false)
             {
@@ -103,7 +103,7 @@ public class Navigator : BaseBlockComponent
     {
         List<Edge> result = new List<Edge>();
         HashSet<Edge> blocksEdges = new HashSet<Edge>(blocks.SelectMany(b => b.Edges));
-        HashSet<Int32> visited = new HashSet<Int32>();
+        HashSet<int> visited = new HashSet<int>();
 
         foreach (Edge edge in blocksEdges)
         {
@@ -135,13 +135,13 @@ public class Navigator : BaseBlockComponent
     private Vector3[] GetNearAndFarEdges(Block block, Vector3 middle)
     {
         Vector3[] result = new Vector3[2];
-        // Single.MinValue is the most negative float, so the first edge always sets both extremes.
-        Single nearSqrMagnitude = Single.MinValue;
-        Single farSqrMagnitude = Single.MaxValue;
+        // float.MinValue is the most negative float, so the first edge always sets both extremes.
+        float nearSqrMagnitude = float.MinValue;
+        float farSqrMagnitude = float.MaxValue;
 
         for (int j = 0; j < block.Edges.Length; j++)
         {
-            Single sqr = (middle - block.Edges[j].Middle).sqrMagnitude;
+            float sqr = (middle - block.Edges[j].Middle).sqrMagnitude;
 
             if (sqr > nearSqrMagnitude)
             {
@@ -157,7 +157,7 @@ public class Navigator : BaseBlockComponent
         return result;
     }
 
-    private Vector3 RotatePoint(Vector3 point, Vector3 center, Vector3 axis, Single angle)
+    private Vector3 RotatePoint(Vector3 point, Vector3 center, Vector3 axis, float angle)
     {
         Vector3 v = point - center;
         v = Quaternion.AngleAxis(angle, axis) * v;
@@ -168,9 +168,9 @@ public class Navigator : BaseBlockComponent
     /// Atan2(x, y) measures from the +y axis toward +x and is mapped into [0, 360); for example (1,
     /// 0) gives 90 and (0, -1) gives 180.
     /// </summary>
-    private Single Angle360(Single x, Single y)
+    private float Angle360(float x, float y)
     {
-        Single angle = Mathf.Atan2(x, y) * Mathf.Rad2Deg;
+        float angle = Mathf.Atan2(x, y) * Mathf.Rad2Deg;
         return angle < 0 ? angle + 360 : angle;
     }
 
@@ -179,10 +179,10 @@ public class Navigator : BaseBlockComponent
     /// with separate branches for each turn direction, quarter or half turn, and whether the arc
     /// wraps past 0/360.
     /// </summary>
-    private Boolean InsideSector(Single a1, Single a2, Vector2 p, Boolean is90, Boolean clockwise)
+    private bool InsideSector(float a1, float a2, Vector2 p, bool is90, bool clockwise)
     {
-        Single r = Angle360(p.x, p.y);
-        Boolean inside = false;
+        float r = Angle360(p.x, p.y);
+        bool inside = false;
 
         if (clockwise)
         {
@@ -258,29 +258,29 @@ public class Navigator : BaseBlockComponent
     /// and r1 and whose angle lies inside the swept sector; results are valid only up to
     /// intCoordLength.
     /// </summary>
-    private Vector2[] GetIntegerCoordsInSector(Vector2 v1, Vector2 v2, Single r1, Single r2, Boolean is90, Boolean clockwise)
+    private Vector2[] GetIntegerCoordsInSector(Vector2 v1, Vector2 v2, float r1, float r2, bool is90, bool clockwise)
     {
         // r1 is a squared radius used as a grid bound, which only overshoots the needed range and
         // so only widens the scan.
-        Int32 edge = Mathf.CeilToInt(r1);
+        int edge = Mathf.CeilToInt(r1);
         intCoordLength = 0;
 
         // Small tolerances keep points exactly on the inner or outer radius counted inside the
         // ring.
-        Single d1 = r1 - 0.001f;
-        Single d2 = r2 + 0.001f;
+        float d1 = r1 - 0.001f;
+        float d2 = r2 + 0.001f;
 
-        Single s1 = Angle360(v1.x, v1.y);
-        Single s2 = Angle360(v2.x, v2.y);
+        float s1 = Angle360(v1.x, v1.y);
+        float s2 = Angle360(v2.x, v2.y);
 
-        for (Int32 i = -edge; i <= edge; i++)
+        for (int i = -edge; i <= edge; i++)
         {
-            for (Int32 j = -edge; j <= edge; j++)
+            for (int j = -edge; j <= edge; j++)
             {
                 if (i != 0 || j != 0)
                 {
                     Vector2 coord = new Vector2(j, i);
-                    Single m = coord.sqrMagnitude;
+                    float m = coord.sqrMagnitude;
 
                     if (m >= d2)
                     {
@@ -313,14 +313,14 @@ public class Navigator : BaseBlockComponent
 
         HashSet<Quad> blocksQuads = GetBlocksQuads();
 
-        Dictionary<Int32, List<Quad>> staticQuads = GetStaticQuads(blocksQuads);
-        HashSet<Int32> staticEdges = GetStaticEdges(blocksQuads);
+        Dictionary<int, List<Quad>> staticQuads = GetStaticQuads(blocksQuads);
+        HashSet<int> staticEdges = GetStaticEdges(blocksQuads);
 
         List<Edge> rotationEdges = GetRotationEdges(blocks, blocksQuads);
 
         Vector3[][] rotationData = new Vector3[blocks.Count][];
 
-        for (Int32 e = 0; e < rotationEdges.Count; e++)
+        for (int e = 0; e < rotationEdges.Count; e++)
         {
             Edge rotationEdge = rotationEdges[e];
             Vector3 rotationPoint = rotationEdge.Middle;
@@ -333,13 +333,13 @@ public class Navigator : BaseBlockComponent
                 rotationData[j] = GetNearAndFarEdges(blocks[j], rotationPoint);
             }
 
-            for (Int32 angle = -180; angle <= 180; angle += 90)
+            for (int angle = -180; angle <= 180; angle += 90)
             {
                 if (angle != 0)
                 {
-                    Boolean valid = true;
-                    Boolean is90 = Mathf.Approximately(Mathf.Abs(angle), 90f);
-                    Boolean clockwise = angle > 0;
+                    bool valid = true;
+                    bool is90 = Mathf.Approximately(Mathf.Abs(angle), 90f);
+                    bool clockwise = angle > 0;
 
                     // Mirrors the turn sense for Z to match the 2D projection chosen below.
                     if (axis == Axis3D.Z)
@@ -394,8 +394,8 @@ public class Navigator : BaseBlockComponent
                                 break;
                         }
 
-                        Single sqrminR = n.sqrMagnitude;
-                        Single sqrmaxR = (f - bc).sqrMagnitude;
+                        float sqrminR = n.sqrMagnitude;
+                        float sqrmaxR = (f - bc).sqrMagnitude;
 
                         Vector2[] bcrs = GetIntegerCoordsInSector(n2, r2, sqrminR, sqrmaxR, is90, clockwise);
 
@@ -420,7 +420,7 @@ public class Navigator : BaseBlockComponent
 
                             // Grid coordinates share GetIndex with edge middles, so a hit means a
                             // static edge sits inside the swept area.
-                            Int32 bcrh = bcr.GetIndex();
+                            int bcrh = bcr.GetIndex();
 
                             if (staticEdges.Contains(bcrh) == true)
                             {
@@ -441,7 +441,7 @@ public class Navigator : BaseBlockComponent
                         {
                             // Uses the block centre rotated about the pivot, so a Move needs a
                             // free quad exactly where a block will come to rest.
-                            Int32 eqh = RotatePoint(blocks[i].transform.position, rotationPoint, axisVec, angle).GetIndex();
+                            int eqh = RotatePoint(blocks[i].transform.position, rotationPoint, axisVec, angle).GetIndex();
 
                             if (staticQuads.ContainsKey(eqh) == true)
                             {
@@ -465,8 +465,8 @@ public class Navigator : BaseBlockComponent
         Vector3 result = Vector3.zero;
 
         HashSet<Quad> blocksQuads = GetBlocksQuads();
-        Int32 steps = Mathf.Abs(startQuad.Steps);
-        Int32 i = 0;
+        int steps = Mathf.Abs(startQuad.Steps);
+        int i = 0;
 
         // steps counts down to -1, so a slide of N steps checks N + 1 offsets including zero.
         while (steps != -1)
@@ -551,13 +551,13 @@ public class Navigator : BaseBlockComponent
         Dictionary<System.Type, List<Quad>> result = new Dictionary<System.Type, List<Quad>>();
         HashSet<Quad> blocksQuads = GetBlocksQuads();
 
-        for (Int32 i = 0; i < Components.Blocks.Count; i++)
+        for (int i = 0; i < Components.Blocks.Count; i++)
         {
             var blockQuads = cache.QuadsByIndex[Components.Blocks[i].Index];
 
             if (blockQuads != null)
             {
-                for (Int32 j = 0; j < blockQuads.Count; j++)
+                for (int j = 0; j < blockQuads.Count; j++)
                 {
                     if (blocksQuads.Contains(blockQuads[j]) == false)
                     {

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -8,7 +7,7 @@ public class Painter : BaseBlockComponent
 {
     private Palette[] palettes;
     
-    public Palette this[Int32 index]
+    public Palette this[int index]
 
     {
         get

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 /// <summary>
@@ -13,7 +12,7 @@ public class QuadsByIndexCache : IndexCache<Quad>
     {
         for (int i = 0; i < quads.Length; i++)
         {
-            Int32 index = quads[i].Index;
+            int index = quads[i].Index;
             if (dict.ContainsKey(index))
             {
                 dict[index].Remove(quads[i]);

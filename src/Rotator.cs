@@ -8,9 +8,9 @@ using UnityEngine;
 public class Rotator : BaseBlockComponent
 {
     private Rotation rotation;
-    private Single totalTime;
-    private Single anglePerSecond;
-    private Single temp;
+    private float totalTime;
+    private float anglePerSecond;
+    private float temp;
     
     public event Action<RotationCompleteEventArgs> OnComplete;
 
@@ -22,7 +22,7 @@ public class Rotator : BaseBlockComponent
         }
     }
 
-    public Boolean Rotating
+    public bool Rotating
     {
         get;
         private set;
@@ -50,7 +50,7 @@ public class Rotator : BaseBlockComponent
         if (Rotating)
         {
             totalTime += Time.deltaTime;
-            Single angle = anglePerSecond * totalTime;
+            float angle = anglePerSecond * totalTime;
             // Applies only this frame's increment, since RotateAround is cumulative.
             transform.RotateAround(rotation.Point, rotation.Axis, rotation.Angle.Sign * (angle - temp));
             temp = angle;

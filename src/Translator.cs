@@ -11,14 +11,14 @@ public class Translator : BaseBlockComponent
     private Vector3 startPos;
     private Vector3 endPos;
     private Vector3 direction;
-    private Single distance;
-    private Single totalTime;
-    private Single duration;
-    private Single speed;
+    private float distance;
+    private float totalTime;
+    private float duration;
+    private float speed;
 
     public event Action<Block> OnComplete;
 
-    public Boolean Translating
+    public bool Translating
     {
         get;
         private set;
