@@ -129,29 +129,28 @@ public class Navigator : BaseBlockComponent
     }
 
     /// <summary>
-    /// Despite the variable names, result[0] ends up as the closest edge middle and result[1] as
-    /// the farthest, which GetMoves reads as far and near respectively.
+    /// result[0] is the closest edge middle and result[1] the farthest.
     /// </summary>
     private Vector3[] GetNearAndFarEdges(Block block, Vector3 middle)
     {
         Vector3[] result = new Vector3[2];
         // float.MinValue is the most negative float, so the first edge always sets both extremes.
-        float nearSqrMagnitude = float.MinValue;
-        float farSqrMagnitude = float.MaxValue;
+        float farSqrMagnitude = float.MinValue;
+        float nearSqrMagnitude = float.MaxValue;
 
         for (int j = 0; j < block.Edges.Length; j++)
         {
             float sqr = (middle - block.Edges[j].Middle).sqrMagnitude;
 
-            if (sqr > nearSqrMagnitude)
+            if (sqr > farSqrMagnitude)
             {
                 result[1] = block.Edges[j].Middle;
-                nearSqrMagnitude = sqr;
+                farSqrMagnitude = sqr;
             }
-            if (sqr < farSqrMagnitude)
+            if (sqr < nearSqrMagnitude)
             {
                 result[0] = block.Edges[j].Middle;
-                farSqrMagnitude = sqr;
+                nearSqrMagnitude = sqr;
             }
         }
         return result;
@@ -369,11 +368,11 @@ public class Navigator : BaseBlockComponent
 
                         var near_far = rotationData[i];
 
-                        Vector3 f = near_far[0];
-                        Vector3 n = near_far[1] - bc;
-                        Vector3 r = RotatePoint(n, Vector3.zero, axisVec, angle);
+                        Vector3 n = near_far[0];
+                        Vector3 f = near_far[1] - bc;
+                        Vector3 r = RotatePoint(f, Vector3.zero, axisVec, angle);
 
-                        Vector2 n2 = Vector2.zero;
+                        Vector2 f2 = Vector2.zero;
                         Vector2 r2 = Vector2.zero;
 
                         // The (a, b) order here must match the reverse mapping back to 3D below,
@@ -381,23 +380,23 @@ public class Navigator : BaseBlockComponent
                         switch (axis)
                         {
                             case Axis3D.X:
-                                n2 = new Vector2(n.z, n.y);
+                                f2 = new Vector2(f.z, f.y);
                                 r2 = new Vector2(r.z, r.y);
                                 break;
                             case Axis3D.Y:
-                                n2 = new Vector2(n.x, n.z);
+                                f2 = new Vector2(f.x, f.z);
                                 r2 = new Vector2(r.x, r.z);
                                 break;
                             case Axis3D.Z:
-                                n2 = new Vector2(n.x, n.y);
+                                f2 = new Vector2(f.x, f.y);
                                 r2 = new Vector2(r.x, r.y);
                                 break;
                         }
 
-                        float sqrminR = n.sqrMagnitude;
-                        float sqrmaxR = (f - bc).sqrMagnitude;
+                        float sqrmaxR = f.sqrMagnitude;
+                        float sqrminR = (n - bc).sqrMagnitude;
 
-                        Vector2[] bcrs = GetIntegerCoordsInSector(n2, r2, sqrminR, sqrmaxR, is90, clockwise);
+                        Vector2[] bcrs = GetIntegerCoordsInSector(f2, r2, sqrmaxR, sqrminR, is90, clockwise);
 
                         for (int j = 0; j < intCoordLength; j++)
                         {
