@@ -11,7 +11,7 @@ public class AssetBundleManager : MonoBehaviour
     private uint localCRC;
     private uint serverCRC;
 
-    private byte[] temp;
+    private byte[] downloadedData;
 
     #endregion
 
@@ -87,7 +87,7 @@ public class AssetBundleManager : MonoBehaviour
 
     private IEnumerator DownloadFileFromServer(string uri)
     {
-        temp = new byte[0];
+        downloadedData = new byte[0];
 
         using (UnityWebRequest www = new UnityWebRequest(uri))
         {
@@ -102,7 +102,7 @@ public class AssetBundleManager : MonoBehaviour
 
             try
             {
-                temp = www.downloadHandler.data;
+                downloadedData = www.downloadHandler.data;
             }
             catch (System.Exception ex)
             {
@@ -118,11 +118,11 @@ public class AssetBundleManager : MonoBehaviour
         string uri = string.Format("{0}{1}.manifest", "http://stats.example/game_data/windows/bundles/", nameWithOs);
         byte[] manifest = new byte[0];
         yield return StartCoroutine(DownloadFileFromServer(uri));
-        manifest = temp;
+        manifest = downloadedData;
         uri = string.Format("{0}{1}", "http://stats.example/game_data/windows/bundles/", nameWithOs);
         byte[] data = new byte[0];
         yield return StartCoroutine(DownloadFileFromServer(uri));
-        data = temp;
+        data = downloadedData;
 
         if (manifest.Length > 0 && data.Length > 0)
         {

@@ -10,7 +10,7 @@ public class Rotator : BaseBlockComponent
     private Rotation rotation;
     private float totalTime;
     private float anglePerSecond;
-    private float temp;
+    private float appliedAngle;
     
     public event Action<RotationCompleteEventArgs> OnComplete;
 
@@ -35,7 +35,7 @@ public class Rotator : BaseBlockComponent
         // infinity.
         this.anglePerSecond = this.rotation.Angle.Value / rotation.Duration;
         this.totalTime = 0f;
-        this.temp = 0f;
+        this.appliedAngle = 0f;
 
         Rotating = true;
     }
@@ -52,8 +52,8 @@ public class Rotator : BaseBlockComponent
             totalTime += Time.deltaTime;
             float angle = anglePerSecond * totalTime;
             // Applies only this frame's increment, since RotateAround is cumulative.
-            transform.RotateAround(rotation.Point, rotation.Axis, rotation.Angle.Sign * (angle - temp));
-            temp = angle;
+            transform.RotateAround(rotation.Point, rotation.Axis, rotation.Angle.Sign * (angle - appliedAngle));
+            appliedAngle = angle;
             
             if (angle >= rotation.Angle.Value)
             {

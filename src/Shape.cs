@@ -47,19 +47,19 @@ public class Shape
 
     public HashSet<Block> GetMastersRecursively(bool includeSelf)
     {
-        var names = new HashSet<Block>();
+        var masters = new HashSet<Block>();
 
         if (includeSelf)
         {
-            names.Add(Master);
+            masters.Add(Master);
         }
 
         for (int i = 0; i < Subshapes.Count; i++)
         {
-            names.UnionWith(Subshapes[i].GetMastersRecursively(includeSelf));
+            masters.UnionWith(Subshapes[i].GetMastersRecursively(includeSelf));
         }
 
-        return names;
+        return masters;
     }
 
     public Shape(Block master)
