@@ -116,13 +116,11 @@ public class AssetBundleManager : MonoBehaviour
         bool downloaded = false;
         string nameWithOs = worldManifest.GetName();
         string uri = string.Format("{0}{1}.manifest", "http://stats.example/game_data/windows/bundles/", nameWithOs);
-        byte[] manifest = new byte[0];
         yield return StartCoroutine(DownloadFileFromServer(uri));
-        manifest = downloadedData;
+        byte[] manifest = downloadedData;
         uri = string.Format("{0}{1}", "http://stats.example/game_data/windows/bundles/", nameWithOs);
-        byte[] data = new byte[0];
         yield return StartCoroutine(DownloadFileFromServer(uri));
-        data = downloadedData;
+        byte[] data = downloadedData;
 
         if (manifest.Length > 0 && data.Length > 0)
         {

@@ -218,11 +218,9 @@ public class BlockStateResolver : BaseBlockComponent, IStateResolver, IBlocksUpd
 
             foreach (var item in matchedAvailableTeleportBlockDictionary) {
 
-                var pair = item;
+                item.Value.RemoveAll(q => {
 
-                pair.Value.RemoveAll(q => {
-
-                    return !q.IsAllowed(pair.Key);
+                    return !q.IsAllowed(item.Key);
                 });
             }
 

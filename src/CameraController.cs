@@ -199,8 +199,7 @@ public class CameraController : MonoBehaviour
         {
             bool complete;
 
-            Vector3 result = shift.Update(out complete);
-            transform.position = result;
+            transform.position = shift.Update(out complete);
 
             if (!complete)
             {

@@ -15,7 +15,7 @@ public class CanvasGroupBased : MonoBehaviour
         Enabled = enabled;
 
         canvasGroup.alpha = Enabled ? 1.0f : 0.0f;
-        canvasGroup.blocksRaycasts = Enabled ? blocksRaycasts : false;
+        canvasGroup.blocksRaycasts = Enabled && blocksRaycasts;
         canvasGroup.interactable = Enabled;
     }
 

@@ -176,6 +176,6 @@ public static class Graph
         Dictionary<Block, List<Block>> nodes = GetNodes(blocks);
         HashSet<Block> visitedBlocks = BFS(start, nodes);
 
-        return (blocks as IEnumerable<Block>).Except(visitedBlocks).ToList();
+        return blocks.Except(visitedBlocks).ToList();
     }
 }

@@ -16,7 +16,7 @@ public class Lerp
         float r = (Time.time - startTime) / duration;
         Vector3 result = Vector3.Lerp(start, end, r);
 
-        complete = r >= 1f ? true : false;
+        complete = r >= 1f;
 
         return result;
     }

@@ -42,9 +42,7 @@ public class ScenarioBasedStateMachine : StateMachine {
 
         for (int i = 0; i < master.Components.Blocks.Count; i++) {
 
-            var temp = master.Components.Blocks[i];
-
-            var distance = Vector3.Distance(block.transform.position, temp.transform.position);
+            var distance = Vector3.Distance(block.transform.position, master.Components.Blocks[i].transform.position);
 
             if (Utils.Approximately(distance, 1f, 0.01f)) {
 

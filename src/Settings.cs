@@ -41,7 +41,7 @@ public static class Settings
                 return false;
             }
 
-            return PlayerPrefs.GetInt(MUTE_KEY) != 0 ? true : false;
+            return PlayerPrefs.GetInt(MUTE_KEY) != 0;
         }
         set
         {
@@ -62,7 +62,7 @@ public static class Settings
                 return false;
             }
 
-            return PlayerPrefs.GetInt(LOCK_FRAMERATE_KEY) != 0 ? true : false;
+            return PlayerPrefs.GetInt(LOCK_FRAMERATE_KEY) != 0;
         }
         set
         {
@@ -121,7 +121,7 @@ public static class Settings
                 return false;
             }
 
-            return PlayerPrefs.GetInt(CONN_BLOCK_HELP_KEY) != 0 ? true : false;
+            return PlayerPrefs.GetInt(CONN_BLOCK_HELP_KEY) != 0;
         }
         set
         {

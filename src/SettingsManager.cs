@@ -93,11 +93,11 @@ public class SettingsManager : MonoBehaviour
         {
             case SettingsType.Mute:
                 // Entry 0 means unmuted, to match the mapping used when the list is built.
-                Settings.Mute = (sender.DataIndex == 0 ? 0 : 1) == 1;
+                Settings.Mute = sender.DataIndex != 0;
                 break;
             case SettingsType.LockFramerate:
                 // Entry 0 means locked, the inverse of the Mute mapping.
-                Settings.LockFramerate = (sender.DataIndex == 0 ? 1 : 0) == 1;
+                Settings.LockFramerate = sender.DataIndex == 0;
                 break;
             case SettingsType.Focus:
                 Settings.FocusType = (CameraController.FocusType)sender.DataIndex;

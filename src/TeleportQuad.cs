@@ -88,7 +88,7 @@ public class TeleportQuad : Quad
     /// </summary>
     private void BlocksUpdater_OnUpdated()
     {
-        var r = occupier != null ? occupier.Index == Index : false;
+        var r = occupier != null && occupier.Index == Index;
         Occupied = r;
 
         if(JustTeleported)

@@ -79,7 +79,7 @@ public class World : MonoBehaviour
         price.text = string.Format("{0}$", manifest.Price);
         // Completed levels divided by total levels, so 3 of 12 gives 0.25; a pack with no levels
         // gives a non-finite value.
-        progress.fillAmount = (float)manifest.UserData.Count(ud => ud.Complete) / (float)manifest.LevelsData.Count;
+        progress.fillAmount = (float)manifest.UserData.Count(ud => ud.Complete) / manifest.LevelsData.Count;
 
         // Without a preview sprite, the image set on the prefab stays in place.
         if (manifest.Preview.Sprite != null)
