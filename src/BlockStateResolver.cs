@@ -125,7 +125,7 @@ public class BlockStateResolver : BaseBlockComponent, IStateResolver, IBlocksUpd
 
             queue.OnComplete += FadersQueue_OnComplete;
 
-            queue.Fade(Fader.FadeType.In, 2);
+            queue.Fade(Fader.FadeType.In, Constants.TELEPORT_DURATION);
         }
     }
 
@@ -247,7 +247,7 @@ public class BlockStateResolver : BaseBlockComponent, IStateResolver, IBlocksUpd
 
                 queue.OnComplete += FadersQueue_OnComplete;
 
-                queue.Fade(Fader.FadeType.Out, 2);
+                queue.Fade(Fader.FadeType.Out, Constants.TELEPORT_DURATION);
 
             } else {
 

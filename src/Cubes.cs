@@ -25,7 +25,7 @@ public class Cubes : MonoBehaviour
     startPos   = transform.position;
     startTime  = Time.time;
     // 2π / 4 s ≈ 1.571 rad per second, giving one full bob every four seconds.
-    precalculatedFactor = 2 * Mathf.PI / PERIOD_DURATION;
+    precalculatedFactor = PI2 / PERIOD_DURATION;
   }
   
   void Update ()

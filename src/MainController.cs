@@ -59,7 +59,7 @@ public class MainController : MonoBehaviour
         {
             ShowMenuAsLevelComplete(true, 2f);
             player.Components.Fader.Color = Color.white;
-            player.Components.Fader.Fade(Fader.FadeType.Out, 4f);
+            player.Components.Fader.Fade(Fader.FadeType.Out, Constants.EXIT_TELEPORT_DURATION);
             return;
         }
 

@@ -24,7 +24,7 @@ public class MovesPool : MonoBehaviour
                 {
                     tiles[quads.Count].enabled = true;
                     tiles[quads.Count].transform.rotation = quad.transform.rotation;
-                    tiles[quads.Count].transform.position = quad.transform.position + quad.Plane.normal * 0.001f;
+                    tiles[quads.Count].transform.position = quad.transform.position + quad.Plane.normal * Constants.MOVE_TILE_OFFSET;
                     quads.Add(quad);
                 }
             }

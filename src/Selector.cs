@@ -43,7 +43,7 @@ public class Selector : MonoBehaviour
     {
         // A release within this delay stops the coroutine, so no connect event fires and the press
         // is treated as a possible click.
-        yield return new WaitForSeconds(0.25f);
+        yield return new WaitForSeconds(Constants.CLICK_THRESHOLD);
 
         startTime = Time.time;
         processIsStarted = true;
@@ -103,7 +103,7 @@ public class Selector : MonoBehaviour
 
         // Finishes a connection 1.5 s after it started. The block is kept so that a later
         // ForceAbort can still report it.
-        if(processIsStarted && Time.time - startTime >= 1.5f)
+        if(processIsStarted && Time.time - startTime >= Constants.CONNECTING_BLOCK_DURATION)
         {
             processIsStarted = false;
             OnEndConnecting?.Invoke(block);
@@ -121,7 +121,7 @@ public class Selector : MonoBehaviour
                 {
                     // A release before 1.5 s aborts. After 1.5 s the check above has already ended
                     // the connection.
-                    if (Time.time - startTime < 1.5f)
+                    if (Time.time - startTime < Constants.CONNECTING_BLOCK_DURATION)
                     {
                         OnConnectionAborted?.Invoke(block);
                     }

@@ -99,7 +99,7 @@ public static class Settings
         {
             if (!PlayerPrefs.HasKey(AUTO_FOCUS_DISTANCE_KEY))
             {
-                return 3f;
+                return CameraController.DEFAULT_FOCUS_DISTANCE;
             }
 
             return PlayerPrefs.GetFloat(AUTO_FOCUS_DISTANCE_KEY);

@@ -376,7 +376,7 @@ public class ShapeManager : MonoBehaviour
         {
             visualizers.Add(block.Components.ConnectionVisualizer);
             block.Components.ConnectionVisualizer.OnComplete += Connecting_OnComplete;
-            block.Components.ConnectionVisualizer.StartVisualize(all[block], true, 1.5f);
+            block.Components.ConnectionVisualizer.StartVisualize(all[block], true, Constants.CONNECTING_BLOCK_DURATION);
         }
     }
 
@@ -390,9 +390,9 @@ public class ShapeManager : MonoBehaviour
             block.Components.ConnectionVisualizer.OnComplete += Disconnecting_OnComplete;
             visualizers.Add(block.Components.ConnectionVisualizer);
             if (master != null)
-                block.Components.ConnectionVisualizer.StartVisualize(master, true, 1.5f);
+                block.Components.ConnectionVisualizer.StartVisualize(master, true, Constants.CONNECTING_BLOCK_DURATION);
             else
-                block.Components.ConnectionVisualizer.StartVisualize(block.Components.Painter[0].Samples, 1.5f);
+                block.Components.ConnectionVisualizer.StartVisualize(block.Components.Painter[0].Samples, Constants.CONNECTING_BLOCK_DURATION);
         }
 
         // An empty map has no visualizer to report, so it completes at once.

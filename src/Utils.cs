@@ -71,7 +71,7 @@ public static class Utils
         int scoreBound = ((delta == 0 ? 1 : delta) * levelData.MinTime * 10) + levelData.MinTime;
         float score = scoreBound - ((userData.Steps - levelData.MinSteps + 1) * (float)userData.Duration) + levelData.MinTime;
 
-        score = Mathf.Clamp(100f * score / scoreBound, 0f, 100f);
+        score = Mathf.Clamp(Constants.MAX_SCORE * score / scoreBound, 0f, Constants.MAX_SCORE);
 
         return score;
     }

@@ -153,7 +153,7 @@ public class Worlds
     {
         try
         {
-            path = Path.Combine(path, "data.dat");
+            path = Path.Combine(path, Constants.DATA_FILE_NAME);
 
             var text = JsonUtility.ToJson(this);
 
@@ -178,7 +178,7 @@ public class Worlds
     {
         Worlds worlds = null;
 
-        var path = Path.Combine(Application.persistentDataPath, "data.dat");
+        var path = Path.Combine(Application.persistentDataPath, Constants.DATA_FILE_NAME);
 
         if (File.Exists(path))
         {
@@ -360,7 +360,7 @@ public class WorldManager : MonoBehaviour
 
         serverWorlds = null;
 
-        using (var webRequest = new UnityWebRequest(string.Format("{0}{1}", worldsUrl, "data.dat")))
+        using (var webRequest = new UnityWebRequest(string.Format("{0}{1}", worldsUrl, Constants.DATA_FILE_NAME)))
         {
             webRequest.downloadHandler = new DownloadHandlerBuffer();
 
@@ -417,7 +417,7 @@ public class WorldManager : MonoBehaviour
             if (!string.IsNullOrEmpty(result))
             {
                 lastError = new Error.ErrorData(
-                    "Error saving file.",
+                    Errors.ERROR_SAVING_FILE,
                     result, true);
             }
         }
@@ -430,8 +430,8 @@ public class WorldManager : MonoBehaviour
         if (localWorlds == null && serverWorlds == null)
         {
             lastError = new Error.ErrorData(
-                "Error of getting the list of worlds.",
-                "Please, check your internet connection.");
+                Errors.CANT_GET_WORLDS_LIST,
+                Errors.CHECK_INTERNET_CONNECTION);
 
             yield break;
         }
@@ -666,13 +666,13 @@ public class WorldManager : MonoBehaviour
             }
             else
             {
-                error.SetText("World file not found.");
+                error.SetText(Errors.WORLD_FILE_NOT_FOUND);
                 error.Show(true);
             }
         }
         else if (sender.Manifest.Status == Status.Download || sender.Manifest.Status == Status.Update)
         {
-            loading.Show("Downloading...");
+            loading.Show(Loading.DOWNLOADING_TEXT);
             assetBundleManager.DownloadBundle(sender.Manifest, delegate (bool downloaded)
             {
                 loading.Hide();
@@ -687,8 +687,8 @@ public class WorldManager : MonoBehaviour
                 else
                 {
                     error.SetText(
-                        "World download error.",
-                        "Please, check your internet connection.");
+                        Errors.WORLD_DOWNLOAD_ERROR,
+                        Errors.CHECK_INTERNET_CONNECTION);
                     error.Show(true);
                 }
             });
@@ -702,9 +702,9 @@ public class WorldManager : MonoBehaviour
             else
             {
                 error.SetText(
-                    "In-App Purchase is not available.",
+                    Errors.IN_APP_PURCHASE_IS_UNAVAILABLE,
                     Application.internetReachability == NetworkReachability.NotReachable
-                    ? "Please, check your internet connection." : null);
+                    ? Errors.CHECK_INTERNET_CONNECTION : null);
                 error.Show(true);
             }
         }
@@ -733,7 +733,7 @@ public class WorldManager : MonoBehaviour
     private void Purchaser_OnPurchaseError(PurchaseFailureReason e)
     {
         lastError = new Error.ErrorData(
-            "Purchase failed.",
+            Errors.PURCHASE_FAILED,
             string.Format("Description: {0}", e.ToString()), true);
 
         ShowLastError();
@@ -786,7 +786,7 @@ public class WorldManager : MonoBehaviour
                 {
                     Complete = true,
                     Rating = 3,
-                    Score = 100.0f
+                    Score = Constants.MAX_SCORE
                 });
             }
         }
@@ -811,7 +811,7 @@ public class WorldManager : MonoBehaviour
     {
         lastError = null;
 
-        loading.Show("Updating...");
+        loading.Show(Loading.UPDATING_TEXT);
 
         if (GameData.Bundle != null)
         {
