@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-/// <summary>Jobs J1 to J8: the main menu and the level list, through the host's scenes and the server stand-in.</summary>
+/// <summary>The main menu and the level list, through the host's scenes and the server stand-in.</summary>
 public class MenuTests
 {
     private readonly string data = Harness.Fresh();
@@ -12,7 +12,7 @@ public class MenuTests
     private static string Screen => Harness.Screen;
 
     [Fact]
-    public void J1_TheListComesFromTheServerIsSavedAndMergedWithTheSavedProgress()
+    public void TheListComesFromTheServerIsSavedAndMergedWithTheSavedProgress()
     {
         Harness.Load(0, 2f);
         Assert.Contains("Basics", Screen);
@@ -36,7 +36,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void J1_WithNoSavedListAndNoServerTheErrorShows()
+    public void WithNoSavedListAndNoServerTheErrorShows()
     {
         Harness.StopServer();
         Harness.Load(0, 2f);
@@ -46,7 +46,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void J2_TabsFilterTheWorldsAndTheLastListsTheSettings()
+    public void TabsFilterTheWorldsAndTheLastListsTheSettings()
     {
         Harness.Load(0, 2f);
         Harness.Click("Paid");
@@ -60,7 +60,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void J3_DownloadTurnsTheCardToPlayAndAFailedOneShowsTheError()
+    public void DownloadTurnsTheCardToPlayAndAFailedOneShowsTheError()
     {
         Harness.Load(0, 2f);
         Harness.Click("Download");
@@ -87,7 +87,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void J4_TheStoreAnswersUnpaidAndOnlyAnApprovedPurchaseOpensTheDownload()
+    public void TheStoreAnswersUnpaidAndOnlyAnApprovedPurchaseOpensTheDownload()
     {
         Harness.Load(0, 2f);
         Harness.Click("Paid");
@@ -110,7 +110,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void J5_PlayOpensTheLevelListWithTheBundlesScenesInOrderOrSaysTheFileIsMissing()
+    public void PlayOpensTheLevelListWithTheBundlesScenesInOrderOrSaysTheFileIsMissing()
     {
         Harness.Load(0, 2f);
         Harness.Click("Download");
@@ -127,7 +127,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void J6_SettingsRowsCycleAndAreKept()
+    public void SettingsRowsCycleAndAreKept()
     {
         Harness.Load(0, 2f);
         Harness.Click("Settings");
@@ -149,7 +149,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void J7_EscapeQuits()
+    public void EscapeQuits()
     {
         Harness.Load(0, 2f);
         Device.Key(KeyCode.Escape);
@@ -157,7 +157,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void J8_LevelListShowsPagesOfOpenLockedAndEmptySlots()
+    public void LevelListShowsPagesOfOpenLockedAndEmptySlots()
     {
         Harness.World(17, 3, 1);
         Harness.Load(1, .5f);

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs J9 to J15: the game scene and the sample levels, driven by the device's taps and holds.</summary>
+/// <summary>The game scene and the sample levels, driven by the device's taps and holds.</summary>
 public class PlayTests
 {
     private readonly string data = Harness.Fresh();
@@ -32,7 +32,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void J9_RollingToTheExitCompletesTheLevelSavesUnlocksAndSendsTheScore()
+    public void RollingToTheExitCompletesTheLevelSavesUnlocksAndSendsTheScore()
     {
         var world = Play(0, 1);
         Assert.Contains("highlighted: (0,-0.5,1) (0,-0.5,-1) (1,-0.5,0)", Screen);
@@ -52,7 +52,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void J9_TheScriptedBlockTakesItsTurnAndTheStepLimitFailsTheLevel()
+    public void TheScriptedBlockTakesItsTurnAndTheStepLimitFailsTheLevel()
     {
         Play(2);
         Roll(0, 1);
@@ -72,7 +72,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void J10_LauncherSlidesTeleportMovesImpassableTakesNoLandingAndCubesAreCounted()
+    public void LauncherSlidesTeleportMovesImpassableTakesNoLandingAndCubesAreCounted()
     {
         Play(2);
         Roll(1, 0, 2f);
@@ -91,7 +91,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void J11_HoldingJoinsForACubeHoldingAgainSplitsAndAnEarlyReleaseAborts()
+    public void HoldingJoinsForACubeHoldingAgainSplitsAndAnEarlyReleaseAborts()
     {
         Play(1);
         Assert.Contains(Help.BLOCK_CONNECTING, Screen);
@@ -116,7 +116,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void J12_MenuShowsTheTimeRestartsReturnsAndOpensTheNextLevel()
+    public void MenuShowsTheTimeRestartsReturnsAndOpensTheNextLevel()
     {
         Play(0);
         Roll(1, 0);
@@ -146,7 +146,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void J13_TheWalkthroughPlaysTheChosenStepsWithinTheBudgetThenHandsBackThePlayer()
+    public void TheWalkthroughPlaysTheChosenStepsWithinTheBudgetThenHandsBackThePlayer()
     {
         var world = Play(0);
         Harness.Click("Hint");
@@ -170,7 +170,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void J14_CameraZoomsWithinBoundsFollowsTheFocusSettingTurnsAndKeepsTheZoom()
+    public void CameraZoomsWithinBoundsFollowsTheFocusSettingTurnsAndKeepsTheZoom()
     {
         Play(0);
         Device.Scroll(10f);
@@ -200,7 +200,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void J15_DebugPlayRunsTheLevelInItsOwnSceneWithAMockWorldAndSavesNothing()
+    public void DebugPlayRunsTheLevelInItsOwnSceneWithAMockWorldAndSavesNothing()
     {
         Harness.Load("Debug", 2f);
         foreach (var x in new[] { 1, 2, 3, 4 }) Roll(x, 0);
@@ -215,7 +215,7 @@ public class PlayTests
     }
 }
 
-/// <summary>Rules that the playing jobs rest on and no job test reaches: teleport filters, a slide's wall, a scenario's done steps, a split's cut and nested shapes.</summary>
+/// <summary>Rules that play rests on and the tests above do not reach: teleport filters, a slide's wall, a scenario's done steps, a split's cut and nested shapes.</summary>
 public class PlayRulesTests
 {
     public PlayRulesTests() => Harness.Fresh();

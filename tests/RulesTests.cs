@@ -131,7 +131,7 @@ public class RulesTests
     }
 
     [Fact]
-    public void J16_WorldsWrapperSavesThePlainListToTheDataPath()
+    public void WorldsWrapperSavesThePlainListToTheDataPath()
     {
         var wrapper = Engine.Prefab(() => new GameObject("Worlds")).AddComponent<WorldsWrapper>();
         Build.Set(wrapper, "worlds", new Worlds { List = new List<WorldManifest> { new WorldManifest { Name = "Basics", HelpSteps = 10 } } });
@@ -142,7 +142,7 @@ public class RulesTests
     }
 
     [Fact]
-    public void J17_AssignOrderNamesQuadsByTypeAndFindsDuplicates()
+    public void AssignOrderNamesQuadsByTypeAndFindsDuplicates()
     {
         var map = Engine.Prefab(() =>
         {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The classes that the first commit named and did not hold: turns, level loading, the error panel.</summary>
+/// <summary>Turns, level loading and the error panel.</summary>
 public class StateTests
 {
     public StateTests() => Harness.Fresh();
