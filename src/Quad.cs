@@ -38,14 +38,14 @@ public class Quad : MonoBehaviour
         Plane = new Plane(verts[0], verts[2], verts[1]);
 
         SpecialPoint = transform.position + 0.5f * Plane.normal;
-        Index = ExtensionMethods.GetIndex(SpecialPoint);
+        Index = SpecialPoint.GetIndex();
 
         Edges[0].Assign(verts[0], verts[2]);
         Edges[1].Assign(verts[0], verts[1]);
         Edges[2].Assign(verts[3], verts[2]);
         Edges[3].Assign(verts[3], verts[1]);
 
-        ExtensionMethods.SortByAxis(Edges);
+        Edges.SortByAxis();
     }
 
     protected virtual void Awake()

@@ -25,7 +25,7 @@ public class Task {
     }
 
     [SerializeField]
-    [ConditionalShow("type", (int)Task.TaskType.Connect)]
+    [ConditionalShow("type", (int)TaskType.Connect)]
     private bool canSkip;
 
     public bool CanSkip {
@@ -53,7 +53,7 @@ public class Task {
     }
 
     [SerializeField]
-    [ConditionalShow("type", (int)Task.TaskType.Move)]
+    [ConditionalShow("type", (int)TaskType.Move)]
     private TargetType target;
 
     public TargetType Target {
@@ -68,7 +68,7 @@ public class Task {
     /// Used only by Move tasks whose target is Quad.
     /// </summary>
     [SerializeField]
-    [ConditionalShow("type", "target", (int)Task.TaskType.Move, (int)TargetType.Quad)]
+    [ConditionalShow("type", "target", (int)TaskType.Move, (int)TargetType.Quad)]
     private Quad quad;
 
     public Quad Quad {
@@ -83,7 +83,7 @@ public class Task {
     /// Used only by Move tasks whose target is Point; the move is looked up by destination.
     /// </summary>
     [SerializeField]
-    [ConditionalShow("type", "target", (int)Task.TaskType.Move, (int)TargetType.Point)]
+    [ConditionalShow("type", "target", (int)TaskType.Move, (int)TargetType.Point)]
     private Vector3 destination;
 
     public Vector3 Point {
@@ -99,7 +99,7 @@ public class Task {
     /// task runs.
     /// </summary>
     [SerializeField]
-    [ConditionalShow("type", (int)Task.TaskType.Connect)]
+    [ConditionalShow("type", (int)TaskType.Connect)]
     private Vector3 position;
 
     public Vector3 Position {
@@ -114,7 +114,7 @@ public class Task {
     /// True connects the block and false disconnects it.
     /// </summary>
     [SerializeField]
-    [ConditionalShow("type", (int)Task.TaskType.Connect)]
+    [ConditionalShow("type", (int)TaskType.Connect)]
     private bool connect;
 
     public bool Connect {
